@@ -116,6 +116,7 @@ public class GameController : MonoBehaviour {
 		timeToNextCar = initialTimeToNextCar;
 		level = 1;
 		score = 0;
+		scoreGUI.guiText.text = "SCORE: 0";
 		instructionsFadeTime = 3.0f;
 		
 		instructions.active = true;
