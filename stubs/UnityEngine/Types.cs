@@ -112,7 +112,7 @@ namespace UnityEngine
 		public Vector2 position;
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began }
 
 	/// <summary>
 	/// Random numbers from a fixed seed, reset when a scene is loaded.
