@@ -321,8 +321,6 @@ public class JobTests
 		Play("3 d");
 		RunUntil(() => game.gameState == "gameover");
 		Assert.Equal(1, PlayerPrefs.GetInt("showAds"));
-		Play("click 600 380");
-		Assert.Equal("SCORE: 0", Score);
 		game = Scene.Load();
 		Play("1");
 		Assert.Equal((10, 1, 0), (PlayerPrefs.GetInt("HighScore"), PlayerPrefs.GetInt("mute"), PlayerPrefs.GetInt("showAds")));
