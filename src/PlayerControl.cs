@@ -32,7 +32,7 @@ public class PlayerControl : MonoBehaviour {
 	
 	// Update is called once per frame
 	public void Update () {
-		if (((GameController)gameController.GetComponent(typeof(GameController))).gameState != "play")
+		if (gameController.gameState != "play")
 			return;
 		if(this.shotTime >0 ){
 			shotTime = shotTime- Time.deltaTime;
@@ -46,18 +46,16 @@ public class PlayerControl : MonoBehaviour {
 
 		float moveHorizontal = 0;
 		if (Input.GetKey ("a"))
-			moveHorizontal = -1*baseTurningSpeed;
+			moveHorizontal = -baseTurningSpeed;
 		if(Input.GetKey ("d"))
-			moveHorizontal = 1*baseTurningSpeed;
+			moveHorizontal = baseTurningSpeed;
 
-		int carSteering = 0;
 		float inputVal = Input.acceleration.x;
 		
 		// Tilt past the threshold overrides key steering; the cast to int truncates, e.g. tilt 0.3
 		// with speed 20 gives 12.
 		if (Mathf.Abs(inputVal) > moveThreshold)	{
-			carSteering = (int)(inputVal * baseTurningSpeed*2);
-			moveHorizontal = carSteering;
+			moveHorizontal = (int)(inputVal * baseTurningSpeed*2);
 		}
 		// Below base speed, speed grows by its own amount per second; above it, speed decays at 7%
 		// per second.
@@ -71,15 +69,14 @@ public class PlayerControl : MonoBehaviour {
 		// Touches in the top 10% of the screen are left for the pause button.
 		if (Input.GetKeyDown ("space")||(Input.touchCount > 0 && Input.touches[0].phase == TouchPhase.Began  && !(Input.touches[0].position.y>=.9f*Screen.height)))
 			if (Time.timeScale == 1 && gameController.endGameTimer == -1 && airJumps <2){
-				float temp = this.transform.position.y + 1;
 				Vector3 newPos = this.transform.position;
-				newPos.y = temp;
+				newPos.y = newPos.y + 1;
 				this.transform.position = newPos;
 				this.transform.Find("Archu").animation.Play("Jump");
 				this.transform.Find("Archu").animation.CrossFade("Attack0"+Random.Range(1,4));
 				rigidbody.AddForce(Vector3.up*30000);
 				airJumps ++;
-				((AudioSource) this.transform.GetComponent(typeof(AudioSource))).audio.Pause();
+				((AudioSource) this.transform.GetComponent(typeof(AudioSource))).Pause();
 				shotTime = .7f;
 				AudioSource.PlayClipAtPoint(jumpAudio, this.transform.position);
 			}
@@ -101,10 +98,10 @@ public class PlayerControl : MonoBehaviour {
 		if(collision.gameObject.CompareTag("ground") && gameController.endGameTimer == -1 && gameController.gameState == "play"){
 			this.transform.Find("Archu").animation.Play("Run");
 			airJumps = 0;
-			((AudioSource) this.transform.GetComponent(typeof(AudioSource))).audio.Play();
+			((AudioSource) this.transform.GetComponent(typeof(AudioSource))).Play();
 		}
 	}
 	public void StopSound(){
-		((AudioSource) this.GetComponent(typeof(AudioSource))).audio.Stop();
+		((AudioSource) this.GetComponent(typeof(AudioSource))).Stop();
 	}
 }

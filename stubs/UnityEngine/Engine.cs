@@ -102,7 +102,6 @@ namespace UnityEngine
 		public GUIText guiText => (GUIText)GetComponent(typeof(GUIText));
 		public Animation animation => (Animation)GetComponent(typeof(Animation));
 		public Rigidbody rigidbody => (Rigidbody)GetComponent(typeof(Rigidbody));
-		public AudioSource audio => (AudioSource)GetComponent(typeof(AudioSource));
 	}
 
 	/// <summary>
