@@ -20,7 +20,7 @@ public class Bullet : MonoBehaviour {
 	public void OnTriggerEnter (Collider other) {
 		if (!other.transform.CompareTag("Player")){
 			// The player is skipped so the shot does not burst on the player who fires it.
-			Transform explosionInstance = Instantiate(explosionPrefab, this.transform.position, this.transform.rotation) as Transform;
+			Instantiate(explosionPrefab, this.transform.position, this.transform.rotation);
 			AudioSource.PlayClipAtPoint(explosionSound, this.transform.position);
 			Destroy(this.gameObject);
 			if (other.transform.CompareTag("obstacle")){

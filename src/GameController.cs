@@ -158,13 +158,13 @@ public class GameController : MonoBehaviour {
 					Destroy(p.gameObject);
 				}
 			}
-			foreach (Transform b in traffic.slice(0)){
-				b.Translate ((new Vector3( 0f,0f,((OtherCarControl)b.GetComponent(typeof(OtherCarControl))).speed )* Time.deltaTime));
+			foreach (Transform car in traffic.slice(0)){
+				car.Translate ((new Vector3( 0f,0f,((OtherCarControl)car.GetComponent(typeof(OtherCarControl))).speed )* Time.deltaTime));
 				// Each car passed raises the level and scores 10; every 5th level speeds the
 				// player 5% and spawns pickups, every 10th adds a speed boost.
-				if (b.position.z < player.position.z - 20){
-					traffic.Remove(b);
-					Destroy(b.gameObject);
+				if (car.position.z < player.position.z - 20){
+					traffic.Remove(car);
+					Destroy(car.gameObject);
 					level ++;			
 					AddScore(10);
 
@@ -187,25 +187,23 @@ public class GameController : MonoBehaviour {
 			// CONTROL MAP /scenery translation
 			if (player.position.z > terrain1.position.z + baseMapDistance+10){
 				
-				float newPosition =  terrain1.position.z + baseMapDistance*2;
 				Vector3 newPos = terrain1.position;
-				newPos.z = newPosition;
+				newPos.z = newPos.z + baseMapDistance*2;
 				terrain1.position = newPos;
 			}
 			if (player.position.z > terrain2.position.z + baseMapDistance+10){
 				
-				float newPosition =  terrain2.position.z + baseMapDistance*2;
 				Vector3 newPos = terrain2.position;
-				newPos.z = newPosition;
+				newPos.z = newPos.z + baseMapDistance*2;
 				terrain2.position = newPos;
 			}
 
 			// Keep camera centered
 			
 			float cameraPosition = this.transform.position.x + (player.transform.position.x - this.transform.position.x)/1.25f;
-			Vector3 newCamPos = (player.transform.Find ("Main Camera")).transform.position;
+			Vector3 newCamPos = player.Find ("Main Camera").position;
 			newCamPos.x =cameraPosition;
-			(player.transform.Find ("Main Camera")).transform.position = newCamPos;
+			player.Find ("Main Camera").position = newCamPos;
 			
 			// Straying more than 6 units sideways from this object ends the run.
 			if (((this.transform.position.x - player.transform.position.x) > 6 ) || (this.transform.position.x - player.transform.position.x) < -6){
@@ -291,11 +289,11 @@ public class GameController : MonoBehaviour {
 	public void AddOtherTrafficCar()
 	{
 		// Random.Range with ints excludes the upper bound: types 0-3, and 0-5 after level 10.
-		int carType = 4;
+		int carTypeCount = 4;
 		if (level > 10)
-			carType = 6;
+			carTypeCount = 6;
 
-		Transform other = otherCars[Random.Range(0,carType)];
+		Transform other = otherCars[Random.Range(0,carTypeCount)];
 		// Spawns 200 ahead at x offsets from -4 to +3.9 in steps of 0.1.
 		Transform otherInstantiated = Instantiate(other, new Vector3(this.transform.position.x -4+.1f*Random.Range(0,80) , this.transform.position.y, player.position.z+200), this.transform.rotation) as Transform;
 		traffic.Add (otherInstantiated);
@@ -305,8 +303,7 @@ public class GameController : MonoBehaviour {
 	
 	public void SpawnBonus()
 	{
-		Transform pickup = speedUp;
-		Transform pickupInstantiated = Instantiate(pickup, new Vector3(this.transform.position.x -4+.1f*Random.Range(0,80) , this.transform.position.y, player.position.z+200), this.transform.rotation) as Transform;
+		Transform pickupInstantiated = Instantiate(speedUp, new Vector3(this.transform.position.x -4+.1f*Random.Range(0,80) , this.transform.position.y, player.position.z+200), this.transform.rotation) as Transform;
 		pickups.Add(pickupInstantiated);
 	}
 
@@ -326,8 +323,7 @@ public class GameController : MonoBehaviour {
 				newPosition = 5;
 			if (newPosition < this.transform.position.x - 5)
 				newPosition = -5;
-			Transform pickupInstantiated = null;
-			pickupInstantiated = Instantiate(pickup, new Vector3(newPosition , this.transform.position.y, player.position.z+400+i*20.0f), this.transform.rotation) as Transform;
+			Transform pickupInstantiated = Instantiate(pickup, new Vector3(newPosition , this.transform.position.y, player.position.z+400+i*20.0f), this.transform.rotation) as Transform;
 			pickups.Add(pickupInstantiated);
 			previousPosition = newPosition;
 		}		
@@ -384,17 +380,13 @@ public class GameController : MonoBehaviour {
 		PlayerPrefs.Save ();
 		gameState = "gameover";
 								
-		if (score == 0)
-			score = 0;
-		if (highScore == 0)
-			highScore = 0;
 		foreach (Transform p in pickups.slice(0)){
 			pickups.Remove(p);
 			Destroy(p.gameObject);
 		}
-		foreach (Transform b in traffic.slice(0)){
-			traffic.Remove(b);
-			Destroy(b.gameObject);
+		foreach (Transform car in traffic.slice(0)){
+			traffic.Remove(car);
+			Destroy(car.gameObject);
 		}
 		foreach (Transform s in scenery.slice(0)){
 			scenery.Remove(s);
