@@ -84,7 +84,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J1_PlayStartsAFreshRunFromTheTitle()
+	public void PlayStartsAFreshRunFromTheTitle()
 	{
 		Assert.True(Drawn("Box customTitle ") && Drawn("Button customPlayButton"));
 		Transform oldTile = game.terrain1;
@@ -101,7 +101,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J2_MusicButtonTogglesAndTheSavedMuteHoldsOnTheNextStart()
+	public void MusicButtonTogglesAndTheSavedMuteHoldsOnTheNextStart()
 	{
 		Play("click 900 580");
 		Assert.False(Music.isPlaying);
@@ -115,7 +115,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J3_SteeringMovesThePlayerTheCameraFollowsAndStrayingEndsTheRun()
+	public void SteeringMovesThePlayerTheCameraFollowsAndStrayingEndsTheRun()
 	{
 		Play("click 600 500", "9 d", "1");
 		Assert.Equal(3, Player.position.x, 2);
@@ -128,7 +128,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J4_RunsAtMoveSpeedWithEnginePitchFollowingIt()
+	public void RunsAtMoveSpeedWithEnginePitchFollowingIt()
 	{
 		Play("click 600 500");
 		float z = Player.position.z;
@@ -138,7 +138,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J5_TrafficSpawnsAheadAndScoresWhenPassed()
+	public void TrafficSpawnsAheadAndScoresWhenPassed()
 	{
 		StartInSafeLane();
 		Transform car = FirstCar();
@@ -157,7 +157,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J6_CrashingIntoACarEndsTheRunAndKeepsTheHighScore()
+	public void CrashingIntoACarEndsTheRunAndKeepsTheHighScore()
 	{
 		Play("click 600 500");
 		SteerTo(FirstCar().position.x);
@@ -175,7 +175,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J7_JumpsRiseAndLandingResetsThem()
+	public void JumpsRiseAndLandingResetsThem()
 	{
 		Play("click 600 500", "touch 480 600", "1");
 		Assert.Equal(0, Player.position.y, 1);
@@ -188,7 +188,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J7_AtMostTwoJumpsInTheAir()
+	public void AtMostTwoJumpsInTheAir()
 	{
 		Play("click 600 500", "1 space", "1", "1 space", "1");
 		float y = Player.position.y;
@@ -198,7 +198,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J8_AShotFiredAfterAJumpDestroysACar()
+	public void AShotFiredAfterAJumpDestroysACar()
 	{
 		Play("click 600 500");
 		Transform car = FirstCar();
@@ -218,7 +218,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J5_LevelStepsSpeedUpLinePickupsAddABonusAndMoreCarsDownToA1sGap()
+	public void LevelStepsSpeedUpLinePickupsAddABonusAndMoreCarsDownToA1sGap()
 	{
 		StartInSafeLane();
 		RunUntil(() => Control.baseSpeed > 50);
@@ -245,7 +245,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J9_PickupsSpinScoreWhenTouchedAndASpeedUpBoosts()
+	public void PickupsSpinScoreWhenTouchedAndASpeedUpBoosts()
 	{
 		StartInSafeLane();
 		RunUntil(() => game.pickups.Count > 0);
@@ -268,7 +268,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J10_APassedTileMovesAhead()
+	public void APassedTileMovesAhead()
 	{
 		StartInSafeLane();
 		RunUntil(() => game.terrain1.position.z == 800, 600);
@@ -277,7 +277,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J11_PauseStopsTimeAndSoundAndAgainResumes()
+	public void PauseStopsTimeAndSoundAndAgainResumes()
 	{
 		Play("click 600 500", "180", "click 50 50");
 		Assert.Equal((0f, true, true), (Time.timeScale, AudioListener.pause, game.instructions.active));
@@ -290,7 +290,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J12_GameOverScreenBlinksTheScoreAndItsButtonsWork()
+	public void GameOverScreenBlinksTheScoreAndItsButtonsWork()
 	{
 		Play("click 600 500");
 		EndRun();
@@ -312,7 +312,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J13_SettingsSurviveARestartAndALowerScoreKeepsTheHighScore()
+	public void SettingsSurviveARestartAndALowerScoreKeepsTheHighScore()
 	{
 		Assert.Equal(1, PlayerPrefs.GetInt("cacheAds"));
 		Play("click 900 580");
